@@ -680,9 +680,9 @@ namespace CryoCommon
 					{
 						if (InteractionMode == SliderInteractionMode.IndicatorBug)
 						{
-							// In bug mode a click on the scale moves the bug at once.
-							// BugChangeCommitted is raised only at the end of a bug drag.
+							// In bug mode a click on the scale moves the bug at once and commits.
 							ValueBug = ConvertYtoValueSlider(e.Y);
+							OnBugChangeCommitted();
 						}
 						if (InteractionMode == SliderInteractionMode.Drag ||  InteractionMode == SliderInteractionMode.Automation)
 						{
@@ -819,7 +819,10 @@ namespace CryoCommon
 					numEdit.SelectionLength = 0;
 					numEdit.SelectionStart = numEdit.Text.Length;
 				}
-				OnSliderChangeCommitted();
+				else
+				{
+					OnSliderChangeCommitted();
+				}
 			}
 			if (_isDraggingBug)
 			{
@@ -847,9 +850,9 @@ namespace CryoCommon
 			string strNum = Regex.Replace(numEdit.Text, @"[^\d\.]", "");
 			try
 			{
-				// This sets the field, so ValueSlider's clamping and alerts do not run for a typed
-				// value. If parsing fails, the value stays where it was.
-				valueSlider = double.Parse(numEdit.Text);
+				// If parsing fails, the value stays where it was and nothing is committed.
+				ValueSlider = double.Parse(strNum);
+				OnSliderChangeCommitted();
 			}
 			catch
 			{
