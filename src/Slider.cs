@@ -307,6 +307,7 @@ namespace CryoCommon
 						_paddingBot = 9;
 					}
 				}
+				RecalcLayoutVariables();
 				Invalidate();
 			}
 		}

@@ -1,0 +1,10 @@
+namespace CryoCommon
+{
+	public enum SliderInteractionMode
+	{
+		Indicator,
+		IndicatorBug,
+		Drag,
+		Automation
+	}
+}

@@ -1,0 +1,11 @@
+namespace CryoCommon
+{
+	public enum SliderSound
+	{
+		None,
+		PressureHigh,
+		PressureLow,
+		TempHigh,
+		TempLow
+	}
+}
