@@ -492,7 +492,7 @@ namespace CryoCommon
 					g.DrawPath(Pens.CadetBlue, pthBugNum);
 					string str = valueBug.ToString("f"+decimalPlaces.ToString());
 					float fontHeight = g.MeasureString(str, Font).Height;
-					g.DrawString(str, fntSlider, Brushes.Black, _xbar + 5, GetBugY() + 1 - fontHeight / 2);
+					g.DrawString(str, Font, Brushes.Black, _xbar + 5, GetBugY() + 1 - fontHeight / 2);
 				}
 			}
 
@@ -543,7 +543,7 @@ namespace CryoCommon
 			// the right edge, where the grab strip sits.
 			if (interactionMode == SliderInteractionMode.Indicator || interactionMode == SliderInteractionMode.IndicatorBug)
 			{
-				float strWidth = g.MeasureString(valueSlider.ToString("f" + decimalPlaces.ToString()), Font).Width;
+				float strWidth = g.MeasureString(valueSlider.ToString("f" + decimalPlaces.ToString()), isBigButton ? new Font(FontFamily.GenericSansSerif, 22) : Font).Width;
 				wright = _xbar + (int)strWidth + 7;
 			}
 			GraphicsPath m_pathSlider = new GraphicsPath();
@@ -728,7 +728,7 @@ namespace CryoCommon
 								InteractionMode = frm.InteractionMode;
 								// Limits are copied only when alerts stay enabled and a limit
 								// actually changed, so the throttle timer is not reset by an
-								// unchanged OK.
+								// unchanged OK. Turning alerts off clears both sounds.
 								if (frm.AlertsEnabled)
 								{
 									if (alertHigh != frm.AlertHigh || alertLow != frm.AlertLow)
@@ -738,7 +738,13 @@ namespace CryoCommon
 										timeLastAlert = DateTime.MinValue;
 									}
 								}
+								else
+								{
+									soundAlertHigh = SliderSound.None;
+									soundAlertLow = SliderSound.None;
+								}
 							}
+							frm.Dispose();
 						}
 					}
 				}
@@ -956,8 +962,8 @@ namespace CryoCommon
 
 		private bool HitTestSettingButton(Point point)
 		{
-			// The bottom 13 px of the control act as the settings button.
-			if (point.Y < Height - 13)
+			// The bottom 13 px of the control act as the settings button while the gear is shown.
+			if (!showSetupArea || point.Y < Height - 13)
 			{
 				return false;
 			}

@@ -213,6 +213,16 @@ namespace CryoCommon.Tests
 			Assert.Equal(SliderInteractionMode.IndicatorBug, s.InteractionMode);
 			Assert.Equal(9.5, s.AlertHigh);
 			Assert.Equal(1, s.AlertLow);
+
+			// Unchecking alerts turns the sounds off.
+			OnDialog(delegate(FormSliderSettings frm)
+			{
+				((CheckBox)frm.Controls["checkAlerts"]).Checked = false;
+				((Button)frm.AcceptButton).PerformClick();
+			});
+			s.ClickAt(20, 145);
+			Assert.Equal(SliderSound.None, s.SoundAlertHigh);
+			Assert.Equal(SliderSound.None, s.SoundAlertLow);
 		}
 
 		[Fact]
