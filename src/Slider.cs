@@ -437,7 +437,7 @@ namespace CryoCommon
 
 
 			g.SmoothingMode = SmoothingMode.HighQuality;
-			Color lavender = Color.FromArgb(111, 204, 221);
+			Color colorBug = Color.FromArgb(111, 204, 221);
 
 			//draw the bug
 			if (interactionMode == SliderInteractionMode.IndicatorBug)
@@ -445,7 +445,7 @@ namespace CryoCommon
 				// The bug is drawn before the slider, so the slider covers it where they overlap.
 				PointF pt = new PointF(_xbar + 2, GetBugY());
 				GraphicsPath pthBug = GetPathBug(pt);
-				g.FillPath(new SolidBrush(lavender), pthBug);
+				g.FillPath(new SolidBrush(colorBug), pthBug);
 				g.DrawPath(new Pen(Color.CadetBlue), pthBug);
 			}
 
@@ -462,9 +462,9 @@ namespace CryoCommon
 			g.FillPath(Brushes.White, pth);
 			g.DrawPath(Pens.DimGray, pth);
 
-			float yoffset = (float)(g.MeasureString(valueSlider.ToString(), fntSlider).Height);
+			float fontHeightSlider = (float)(g.MeasureString(valueSlider.ToString(), fntSlider).Height);
 			// Centres the text vertically on the slider point.
-			float yvalueSlider = (float)(GetSliderY() + 1 - yoffset / 2);
+			float yvalueSlider = (float)(GetSliderY() + 1 - fontHeightSlider / 2);
 			if (isBigButton)
 				yvalueSlider += 2;
 			// "f" plus DecimalPlaces; for example "f2" formats 3.14159 as 3.14.
@@ -474,8 +474,8 @@ namespace CryoCommon
 			{
 				GraphicsPath pthGrab = GetPathSliderGrab();
 				RectangleF rectGrab = pthGrab.GetBounds();
-				LinearGradientBrush ligrabg = new LinearGradientBrush(new Point((int)rectGrab.Left, (int)rectGrab.Top), new Point((int)rectGrab.Right, (int)rectGrab.Bottom), Color.White, Color.DimGray);
-				g.FillPath(ligrabg, pthGrab);
+				LinearGradientBrush brGrab = new LinearGradientBrush(new Point((int)rectGrab.Left, (int)rectGrab.Top), new Point((int)rectGrab.Right, (int)rectGrab.Bottom), Color.White, Color.DimGray);
+				g.FillPath(brGrab, pthGrab);
 				g.DrawPath(Pens.DimGray, pthGrab);
 			}
 
@@ -488,7 +488,7 @@ namespace CryoCommon
 				{
 					PointF pt = new PointF(_xbar + 2, GetBugY());
 					GraphicsPath pthBugNum = GetPathBugNum(g, pt);
-					g.FillPath(new SolidBrush(lavender), pthBugNum);
+					g.FillPath(new SolidBrush(colorBug), pthBugNum);
 					g.DrawPath(Pens.CadetBlue, pthBugNum);
 					string str = valueBug.ToString("f"+decimalPlaces.ToString());
 					float fontHeight = g.MeasureString(str, Font).Height;
@@ -570,15 +570,15 @@ namespace CryoCommon
 				hh = 19;
 				wgrab = 8;
 			}
-			GraphicsPath m_pathSlider = new GraphicsPath();
+			GraphicsPath m_pathGrab = new GraphicsPath();
 			float y = GetSliderY();
 			// Grab strip at the right edge, 6 px wide (8 on big buttons), with the same height as
 			// the slider box.
-			m_pathSlider.AddLine(wright, y - hh, wright - wgrab, y - hh);
-			m_pathSlider.AddLine(wright - wgrab, y - hh, wright - wgrab, y + hh);
-			m_pathSlider.AddLine(wright - wgrab, y + hh, wright, y + hh);
-			m_pathSlider.AddLine(wright, y + hh, wright, y - hh);
-			return m_pathSlider;
+			m_pathGrab.AddLine(wright, y - hh, wright - wgrab, y - hh);
+			m_pathGrab.AddLine(wright - wgrab, y - hh, wright - wgrab, y + hh);
+			m_pathGrab.AddLine(wright - wgrab, y + hh, wright, y + hh);
+			m_pathGrab.AddLine(wright, y + hh, wright, y - hh);
+			return m_pathGrab;
 
 		}
 
@@ -599,15 +599,15 @@ namespace CryoCommon
 		{
 			float strWidth = g.MeasureString(valueBug.ToString("f" + decimalPlaces.ToString()), Font).Width;
 			int wright = _xbar + (int)strWidth + 7;
-			GraphicsPath m_pathSlider = new GraphicsPath();
-			m_pathSlider.AddLine(pt.X, pt.Y, pt.X + 3, pt.Y - 3);
-			m_pathSlider.AddLine(pt.X + 3, pt.Y - 3, pt.X + 3, pt.Y - 8);
-			m_pathSlider.AddLine(pt.X + 3, pt.Y - 8, wright, pt.Y - 8);
-			m_pathSlider.AddLine(wright, pt.Y - 8, wright, pt.Y + 8);
-			m_pathSlider.AddLine(wright, pt.Y + 8, pt.X + 3, pt.Y + 8);
-			m_pathSlider.AddLine(pt.X + 3, pt.Y + 8, pt.X + 3, pt.Y + 3);
-			m_pathSlider.AddLine(pt.X + 3, pt.Y + 3, pt.X, pt.Y);
-			return m_pathSlider;
+			GraphicsPath m_pathBugNum = new GraphicsPath();
+			m_pathBugNum.AddLine(pt.X, pt.Y, pt.X + 3, pt.Y - 3);
+			m_pathBugNum.AddLine(pt.X + 3, pt.Y - 3, pt.X + 3, pt.Y - 8);
+			m_pathBugNum.AddLine(pt.X + 3, pt.Y - 8, wright, pt.Y - 8);
+			m_pathBugNum.AddLine(wright, pt.Y - 8, wright, pt.Y + 8);
+			m_pathBugNum.AddLine(wright, pt.Y + 8, pt.X + 3, pt.Y + 8);
+			m_pathBugNum.AddLine(pt.X + 3, pt.Y + 8, pt.X + 3, pt.Y + 3);
+			m_pathBugNum.AddLine(pt.X + 3, pt.Y + 3, pt.X, pt.Y);
+			return m_pathBugNum;
 		}
 
 		protected override void OnLayout(LayoutEventArgs levent)
@@ -916,14 +916,14 @@ namespace CryoCommon
 			{
 				return false;//can't drag indicator/indicatorBug modes
 			}
-			bool y;
+			bool isHit;
 			using (Graphics g = CreateGraphics())
 			{
 
 				GraphicsPath m_pathThumb = GetPathSlider(g);
-				y = m_pathThumb.IsVisible(point);
+				isHit = m_pathThumb.IsVisible(point);
 			}
-			return y;
+			return isHit;
 		}
 
 		private bool HitTestBugNum(Point point)
