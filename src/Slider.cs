@@ -462,9 +462,9 @@ namespace CryoCommon
 			g.FillPath(Brushes.White, pth);
 			g.DrawPath(Pens.DimGray, pth);
 
-			float fontHeightSlider = (float)(g.MeasureString(valueSlider.ToString(), fntSlider).Height);
+			float fontHeightSlider = g.MeasureString(valueSlider.ToString(), fntSlider).Height;
 			// Centres the text vertically on the slider point.
-			float yvalueSlider = (float)(GetSliderY() + 1 - fontHeightSlider / 2);
+			float yvalueSlider = GetSliderY() + 1 - fontHeightSlider / 2;
 			if (isBigButton)
 				yvalueSlider += 2;
 			// "f" plus DecimalPlaces; for example "f2" formats 3.14159 as 3.14.
@@ -642,7 +642,6 @@ namespace CryoCommon
 				_oneInterval = h / (float)dr;
 			}
 			g.Dispose();
-			g = null;
 		}
 
 
